@@ -446,6 +446,18 @@ namespace ZENLALIA.GraphControls
 			e.Graphics.DrawRectangle(borderPen, zeroX, zeroY, pointsX, pointsY);
 		}
 
+		// Method: OnResize
+		// Arguments: EventArgs
+		// Returns: void
+		// A Graphics from CreateGraphics can stay clipped to the size the control had when it
+		// was made, so the incremental drawing takes a new one at every resize. This also runs
+		// while the constructor first creates the handle.
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			m_graphics = CreateGraphics();
+		}
+
 		// Method: reset
 		// Arguments: none
 		// Returns: none

@@ -9,6 +9,7 @@ namespace ZENLALIA.SystemUtils
 	{
 		//---------------------------------------------------------------------
 		//---------------------------------------------------------------------
+		[StructLayout(LayoutKind.Sequential)]
 		public class SYSTEM_POWER_STATUS_EX2 {
 			public byte ACLineStatus;
 			public byte BatteryFlag;
