@@ -1,8 +1,8 @@
 /*
  * Stand-in for the Windows CE device's coredll.dll: only the power query that
- * ZENLALIA.SystemUtils.Current calls. The battery current in mA is read, at every
- * call, from the text file that the environment variable BATTERY_CURRENT_FILE
- * names; every other field stays zero.
+ * ZENLALIA.SystemUtils.Current calls. The battery current in mA, negative while
+ * discharging as on the device, is read at every call from the text file that the
+ * environment variable BATTERY_CURRENT_FILE names; every other field stays zero.
  * Build: cc -shared -fPIC -o stubs/libcoredll.so stubs/coredll.c
  */
 #include <stdint.h>
@@ -10,7 +10,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-/* Laid out as Current.SYSTEM_POWER_STATUS_EX2 (sequential, 32-bit DWORDs). */
+/* Laid out as Current.SYSTEM_POWER_STATUS_EX2 (sequential, 32-bit DWORDs and LONGs). */
 typedef struct {
 	uint8_t ACLineStatus;
 	uint8_t BatteryFlag;
@@ -25,8 +25,8 @@ typedef struct {
 	uint32_t BackupBatteryLifeTime;
 	uint32_t BackupBatteryFullLifeTime;
 	uint32_t BatteryVoltage;
-	uint32_t BatteryCurrent;
-	uint32_t BatteryAverageCurrent;
+	int32_t BatteryCurrent;
+	int32_t BatteryAverageCurrent;
 	uint32_t BatteryAverageInterval;
 	uint32_t BatterymAHourConsumed;
 	uint32_t BatteryTemperature;
@@ -39,7 +39,7 @@ uint32_t GetSystemPowerStatusEx2(SYSTEM_POWER_STATUS_EX2 *status, uint32_t dwLen
 {
 	const char *path = getenv("BATTERY_CURRENT_FILE");
 	FILE *file;
-	unsigned long current;
+	long current;
 	int read;
 
 	(void)fUpdate;
@@ -48,11 +48,11 @@ uint32_t GetSystemPowerStatusEx2(SYSTEM_POWER_STATUS_EX2 *status, uint32_t dwLen
 	file = fopen(path, "r");
 	if (file == NULL)
 		return 0;
-	read = fscanf(file, "%lu", &current);
+	read = fscanf(file, "%ld", &current);
 	fclose(file);
 	if (read != 1)
 		return 0;
 	memset(status, 0, sizeof(*status));
-	status->BatteryCurrent = (uint32_t)current;
+	status->BatteryCurrent = (int32_t)current;
 	return sizeof(*status);
 }

@@ -27,7 +27,7 @@ namespace telmeVio.Tests
 		}
 
 		// null removes the file, so the next query fails.
-		public static void Battery(uint? milliamps)
+		public static void Battery(int? milliamps)
 		{
 			Environment.SetEnvironmentVariable("BATTERY_CURRENT_FILE", batteryFile);
 			if (milliamps == null)

@@ -74,6 +74,9 @@ namespace telmeVio.Tests
 				foreach (float sample in new float[] { 10, 20, 30, 20, 20, 20, 20, 20, 20, 20 })
 					chart.addData(sample);
 				Assert.Equal(20f, Probe.Get<float>(chart, "weightedAverage"), 3);
+				// A repaint leaves the running average as it is.
+				using (Bitmap painted = new Bitmap(chart.Width, chart.Height))
+					chart.DrawToBitmap(painted, chart.ClientRectangle);
 				chart.addData(120);
 				Assert.Equal(30f, Probe.Get<float>(chart, "weightedAverage"), 3);
 			}

@@ -16,7 +16,7 @@ namespace telmeVio.Tests
 		}
 
 		// Raises readAmpsTimer's Tick as the 10-second timer does.
-		private static void Tick(TestMain form, uint milliamps)
+		private static void Tick(TestMain form, int milliamps)
 		{
 			Probe.Battery(milliamps);
 			typeof(Timer).GetMethod("OnTick", Probe.Any).Invoke(
@@ -111,6 +111,9 @@ namespace telmeVio.Tests
 		{
 			Probe.Battery(123);
 			Assert.Equal(123u, Current.getCurrentBatteryUsage());
+			// Discharging, the device reports the current negative.
+			Probe.Battery(-250);
+			Assert.Equal(250u, Current.getCurrentBatteryUsage());
 			Probe.Battery(null);
 			Assert.Null(Current.GetPowerStatus2());
 			Assert.Equal(0u, Current.getCurrentBatteryUsage());

@@ -295,6 +295,24 @@ namespace ZENLALIA.GraphControls
 			m_graphics.Dispose();
 		}
 
+		// Method: Dispose
+		// Releases the window graphics, pens, brush and font, since disposing
+		// suppresses the finalizer.
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				m_graphics.Dispose();
+				borderPen.Dispose();
+				dataPen.Dispose();
+				gridPen.Dispose();
+				weightedPen.Dispose();
+				labelBrush.Dispose();
+				labelFont.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		// Method: findListStart
 		// Returns: index into the point array for display
 		//
@@ -390,11 +408,11 @@ namespace ZENLALIA.GraphControls
 			int prevPointX = -1;
 			int prevPointY = -1;
 
-			// The average is rebuilt from the stored values using decay alone, without the 1/n
-			// start-up weighting. The result stays in weightedAverage, which the next addData
-			// continues from.
+			// The average is rebuilt from the stored values with the same weighting as addData,
+			// in locals, so the running average that the next addData continues from is kept.
+			Single paintAverage = 0.0f;
 			if (m_values.Count >= 1)
-				weightedAverage = (float)m_values[0];
+				paintAverage = (float)m_values[0];
 			for (int i = 0; i < m_values.Count; i++)
 			{
 				int pointX = calcX(10 * i);
@@ -406,12 +424,13 @@ namespace ZENLALIA.GraphControls
 					prevPointY = pointY;
 				}
 
-				oldWeightedAverage = weightedAverage;
-				weightedAverage = oldWeightedAverage * (1.0f - decay)
-					+ (float)m_values[i] * decay;
+				Single oldPaintAverage = paintAverage;
+				Single theDecay = System.Math.Max(1.0f / (i + 1), decay);
+				paintAverage = oldPaintAverage * (1.0f - theDecay)
+					+ (float)m_values[i] * theDecay;
 
-				int oldWeightedY = calcY(oldWeightedAverage);
-				int newWeightedY = calcY(weightedAverage);
+				int oldWeightedY = calcY(oldPaintAverage);
+				int newWeightedY = calcY(paintAverage);
 				e.Graphics.DrawLine(dataPen, prevPointX, prevPointY, pointX, pointY);
 				if (showAverage == true)
 				{

@@ -24,8 +24,9 @@ namespace ZENLALIA.SystemUtils
             public uint BackupBatteryLifeTime;
             public uint BackupBatteryFullLifeTime;
             public uint BatteryVoltage;
-            public uint BatteryCurrent;
-            public uint BatteryAverageCurrent;
+            // Signed: negative while the battery discharges.
+            public int BatteryCurrent;
+            public int BatteryAverageCurrent;
             public uint BatteryAverageInterval;
             public uint BatterymAHourConsumed;
             public uint BatteryTemperature;
@@ -70,7 +71,8 @@ namespace ZENLALIA.SystemUtils
             // A failed query reads as 0 mA, the same as a genuine zero reading.
             if (status == null)
                 return 0;
-            return status.BatteryCurrent;
+            // The draw is the size of the current, whichever way it flows.
+            return (uint)System.Math.Abs(status.BatteryCurrent);
         }
 	}
 }
