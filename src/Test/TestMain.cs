@@ -225,14 +225,13 @@ namespace Test
 			numReadings += 1;
 			// Each reading counts as a full 10-second interval, including those taken at startup
 			// and reset.
-			power += ((float)cur * intervalHourFraction);
-			stripChart1.addData((float)cur);
+			power += cur * intervalHourFraction;
+			stripChart1.addData(cur);
 			TotalPower.Text = ((uint)power).ToString() + " mAh";
 			LastCurrent.Text = cur.ToString() + " mA";
 			// Both operands are uint, so this is whole-number division. numReadings is at least 1
 			// after the increment above.
-			float ave = sum / numReadings;
-			AveCurrent.Text = (((uint)ave).ToString()) + " mA";
+			AveCurrent.Text = (sum / numReadings).ToString() + " mA";
 		}
 	}
 }

@@ -57,12 +57,10 @@ namespace ZENLALIA.SystemUtils
 		//---------------------------------------------------------------------
 		public static SYSTEM_POWER_STATUS_EX2 GetPowerStatus2()
 		{
-			SYSTEM_POWER_STATUS_EX2 systemPowerStatus = c_status;
-
-			uint chkVal = GetSystemPowerStatusEx2(systemPowerStatus, POWER_STATUS_SIZE, true);
+			uint chkVal = GetSystemPowerStatusEx2(c_status, POWER_STATUS_SIZE, true);
 			// Any return value other than the full struct size counts as failure and yields null.
 			if (chkVal == POWER_STATUS_SIZE)
-				return systemPowerStatus;
+				return c_status;
 			return null;
         }
         public static uint getCurrentBatteryUsage()
