@@ -60,7 +60,7 @@ namespace ZENLALIA.GraphControls
 
 		private Brush labelBrush = new SolidBrush(System.Drawing.Color.Black);
 
-		private Font labelFont = new Font("Arial", (float)(10), System.Drawing.FontStyle.Regular);
+		private Font labelFont = new Font("Arial", 10, System.Drawing.FontStyle.Regular);
 
 		// the weighted average
 		private Pen weightedPen = new Pen(System.Drawing.Color.DarkRed);
@@ -253,12 +253,10 @@ namespace ZENLALIA.GraphControls
 			// first the y axis
 			string labelY = getLabelY(currentYMax);
 			// The width of the top label fixes the left margin that calcX keeps clear.
-			int w = (int)m_graphics.MeasureString(labelY, labelFont).Width;
-			yScaleWidth = w;
+			yScaleWidth = (int)m_graphics.MeasureString(labelY, labelFont).Width;
 
 			// The x label height fixes the bottom margin that calcY keeps clear.
-			int h2 = (int)m_graphics.MeasureString(xMaxLabel, labelFont).Height;
-			xScaleHeight = h2;
+			xScaleHeight = (int)m_graphics.MeasureString(xMaxLabel, labelFont).Height;
 		}
 
 		// Method: calcX
@@ -284,10 +282,9 @@ namespace ZENLALIA.GraphControls
 			// Example: Height 222 and xScaleHeight 16 give baseline 204, so y = 125 on a 0 to 250
 			// range maps to 204 - 102 = 102.
 			int xOffset = Height - 1 - xScaleHeight - 1;
-			int zeroY = xOffset;
 
 			float yFraction = (yValue - yMin) / yRange;
-			return xOffset - (int)System.Math.Round(zeroY * yFraction);
+			return xOffset - (int)System.Math.Round(xOffset * yFraction);
 		}
 
 		~StripChart()
@@ -391,8 +388,6 @@ namespace ZENLALIA.GraphControls
 		{
 			base.OnPaint(e);
 
-			int h = this.Size.Height;
-			int w = this.Size.Width;
 			int zeroX = calcX(xMin);
 			int zeroY = calcY(currentYMax);
 			int pointsX = calcX(currentXMax) - zeroX;
@@ -442,7 +437,6 @@ namespace ZENLALIA.GraphControls
 				}
 				prevPointX = pointX;
 				prevPointY = pointY;
-				pointX = pointX + 1;
 			}
 
 			string minLabelY = getLabelY(0);
@@ -456,10 +450,9 @@ namespace ZENLALIA.GraphControls
 
 			// The x-axis end label sits at the right edge just below the baseline.
 			e.Graphics.DrawString(xMaxLabel, labelFont, labelBrush, Width - 1 - w3, calcY(0) + 1);
-			e.Graphics.DrawString(getLabelY(currentYMax), labelFont, labelBrush, (float)(0),
-				(float)(0));
-			e.Graphics.DrawString(getLabelY(0), labelFont, labelBrush, (float)(yScaleWidth - w2),
-				(float)(calcY(0) - h2));
+			e.Graphics.DrawString(maxLabelY, labelFont, labelBrush, 0, 0);
+			e.Graphics.DrawString(minLabelY, labelFont, labelBrush, yScaleWidth - w2,
+				calcY(0) - h2);
 
 
 			e.Graphics.DrawRectangle(borderPen, zeroX, zeroY, pointsX, pointsY);
