@@ -267,10 +267,10 @@ namespace ZENLALIA.GraphControls
 			// Example: Width 234 and yScaleWidth 40 give xOffset 41 and 192 usable pixels, so x =
 			// 300 on a 0 to 600 range maps to 41 + 96 = 137.
 			int xOffset = yScaleWidth + 1;
-			int zeroX = Width - xOffset - 1;
+			int pointsX = Width - xOffset - 1;
 
 			float xFraction = (xValue - xMin) / xRange;
-			return xOffset + (int)System.Math.Round(zeroX * xFraction);
+			return xOffset + (int)System.Math.Round(pointsX * xFraction);
 		}
 
 		// Method: calcY
@@ -281,10 +281,10 @@ namespace ZENLALIA.GraphControls
 			// Screen y grows downward, so the scaled value is subtracted from the baseline.
 			// Example: Height 222 and xScaleHeight 16 give baseline 204, so y = 125 on a 0 to 250
 			// range maps to 204 - 102 = 102.
-			int xOffset = Height - 1 - xScaleHeight - 1;
+			int yOffset = Height - 1 - xScaleHeight - 1;
 
 			float yFraction = (yValue - yMin) / yRange;
-			return xOffset - (int)System.Math.Round(xOffset * yFraction);
+			return yOffset - (int)System.Math.Round(yOffset * yFraction);
 		}
 
 		~StripChart()
@@ -396,8 +396,8 @@ namespace ZENLALIA.GraphControls
 			// Steps by basicUnitY, which must be above zero for the loop to end.
 			for (Single y = basicUnitY; y < currentYMax; y += basicUnitY)
 			{
-				int calcY = this.calcY(y);
-				e.Graphics.DrawLine(gridPen, zeroX, calcY, zeroX + pointsX - 1, calcY);
+				int gridY = calcY(y);
+				e.Graphics.DrawLine(gridPen, zeroX, gridY, zeroX + pointsX - 1, gridY);
 			}
 
 			int prevPointX = -1;
@@ -442,17 +442,18 @@ namespace ZENLALIA.GraphControls
 			string minLabelY = getLabelY(0);
 			string maxLabelY = getLabelY(currentYMax);
 
-			SizeF sizeF = e.Graphics.MeasureString(minLabelY, labelFont);
-			int w2 = (int)sizeF.Width;
-			int h2 = (int)sizeF.Height;
-			SizeF sizeF2 = e.Graphics.MeasureString(xMaxLabel, labelFont);
-			int w3 = (int)sizeF2.Width;
+			SizeF minLabelSize = e.Graphics.MeasureString(minLabelY, labelFont);
+			int minLabelWidth = (int)minLabelSize.Width;
+			int minLabelHeight = (int)minLabelSize.Height;
+			SizeF xMaxLabelSize = e.Graphics.MeasureString(xMaxLabel, labelFont);
+			int xMaxLabelWidth = (int)xMaxLabelSize.Width;
 
 			// The x-axis end label sits at the right edge just below the baseline.
-			e.Graphics.DrawString(xMaxLabel, labelFont, labelBrush, Width - 1 - w3, calcY(0) + 1);
+			e.Graphics.DrawString(xMaxLabel, labelFont, labelBrush, Width - 1 - xMaxLabelWidth,
+				calcY(0) + 1);
 			e.Graphics.DrawString(maxLabelY, labelFont, labelBrush, 0, 0);
-			e.Graphics.DrawString(minLabelY, labelFont, labelBrush, yScaleWidth - w2,
-				calcY(0) - h2);
+			e.Graphics.DrawString(minLabelY, labelFont, labelBrush, yScaleWidth - minLabelWidth,
+				calcY(0) - minLabelHeight);
 
 
 			e.Graphics.DrawRectangle(borderPen, zeroX, zeroY, pointsX, pointsY);
