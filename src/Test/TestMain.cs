@@ -16,10 +16,10 @@ namespace Test
 		private System.Windows.Forms.Label label4;
 		private System.Windows.Forms.Label LastCurrent;
 		private System.Windows.Forms.MainMenu mainMenu1;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuItemMenu;
+		private System.Windows.Forms.MenuItem menuItemPause;
+		private System.Windows.Forms.MenuItem menuItemReset;
+		private System.Windows.Forms.MenuItem menuItemExit;
 		private uint numReadings = 0;
 
 		private float power = 0;
@@ -56,10 +56,10 @@ namespace Test
 		private void InitializeComponent()
 		{
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuItemMenu = new System.Windows.Forms.MenuItem();
+			this.menuItemReset = new System.Windows.Forms.MenuItem();
+			this.menuItemExit = new System.Windows.Forms.MenuItem();
+			this.menuItemPause = new System.Windows.Forms.MenuItem();
 			this.readAmpsTimer = new System.Windows.Forms.Timer();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
@@ -71,30 +71,30 @@ namespace Test
 			// 
 			// mainMenu1
 			// 
-			this.mainMenu1.MenuItems.Add(this.menuItem1);
-			this.mainMenu1.MenuItems.Add(this.menuItem2);
+			this.mainMenu1.MenuItems.Add(this.menuItemMenu);
+			this.mainMenu1.MenuItems.Add(this.menuItemPause);
 			// 
-			// menuItem1
+			// menuItemMenu
 			// 
-			this.menuItem1.MenuItems.Add(this.menuItem3);
-			this.menuItem1.MenuItems.Add(this.menuItem4);
-			this.menuItem1.Text = "Menu";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.menuItemMenu.MenuItems.Add(this.menuItemReset);
+			this.menuItemMenu.MenuItems.Add(this.menuItemExit);
+			this.menuItemMenu.Text = "Menu";
+			this.menuItemMenu.Click += new System.EventHandler(this.menuItemMenu_Click);
 			// 
-			// menuItem3
+			// menuItemReset
 			// 
-			this.menuItem3.Text = "Reset";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+			this.menuItemReset.Text = "Reset";
+			this.menuItemReset.Click += new System.EventHandler(this.menuItemReset_Click);
 			// 
-			// menuItem4
+			// menuItemExit
 			// 
-			this.menuItem4.Text = "Exit";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItemExit.Text = "Exit";
+			this.menuItemExit.Click += new System.EventHandler(this.menuItemExit_Click);
 			// 
-			// menuItem2
+			// menuItemPause
 			// 
-			this.menuItem2.Text = "Pause";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuItemPause.Text = "Pause";
+			this.menuItemPause.Click += new System.EventHandler(this.menuItemPause_Click);
 			// 
 			// readAmpsTimer
 			// 
@@ -175,28 +175,28 @@ namespace Test
 			System.Windows.Forms.Application.Run(new TestMain());
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void menuItemMenu_Click(object sender, System.EventArgs e)
 		{
 			// do nothing
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuItemPause_Click(object sender, System.EventArgs e)
 		{
 			// Pausing only stops readings. The chart places samples by count, so the paused time
 			// leaves no gap.
 			if (readAmpsTimer.Enabled == true)
 			{
 				readAmpsTimer.Enabled = false;
-				menuItem2.Text = "Resume";
+				menuItemPause.Text = "Resume";
 			}
 			else
 			{
 				readAmpsTimer.Enabled = true;
-				menuItem2.Text = "Pause";
+				menuItemPause.Text = "Pause";
 			}
 		}
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void menuItemReset_Click(object sender, System.EventArgs e)
 		{
 			// Counters clear before the chart reset and the immediate reading, so the new run
 			// starts with that reading as its first sample.
@@ -208,7 +208,7 @@ namespace Test
 			readCurrent();
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuItemExit_Click(object sender, System.EventArgs e)
 		{
 			Application.Exit();
 		}
